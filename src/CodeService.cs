@@ -59,7 +59,7 @@ namespace Oblanex.PluginForJS.Addin
                     {
                         Selection.MoveToLineAndOffset(row, col, true);
                         //将前行用空行代替
-                        for (int i = 1; i < Selection.TopLine; i++)
+                        for (int i = sb.ToString().Split('\n').Length; i < Selection.TopLine; i++)
                         {
                             sb.Append("\t\n");
                         }
