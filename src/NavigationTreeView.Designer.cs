@@ -221,6 +221,20 @@ namespace Oblanex.PluginForJS.Addin
                         this.InitialFileChangedList(prj.ProjectItems);
                     }
                 }
+                //Show hidden files
+                if (hidenFiles != null && hidenFiles.Count > 0) {
+                    foreach (string fileName in hidenFiles) {
+                        foreach (TreeNode node in this.treeViewFiles.Nodes[0].Nodes) {
+                            string name = fileName.Substring(0, fileName.LastIndexOf('.'));
+                            name = string.Concat(name.Substring(0, name.LastIndexOf('.')), ".js");
+                            if (name == node.Tag.ToString()) {
+                                TreeNode itemNode = new TreeNode(Path.GetFileName(fileName));
+                                itemNode.Tag = fileName;
+                                node.Nodes.Add(itemNode);
+                            }
+                        }
+                    }
+                }
                 rootNode.Expand();
             }
         }
@@ -256,21 +270,6 @@ namespace Oblanex.PluginForJS.Addin
                     }
                 }
             }//End of Foreach
-            
-            //Show hidden files
-            if (hidenFiles != null && hidenFiles.Count > 0) {
-                foreach (string fileName in hidenFiles) {
-                    foreach (TreeNode node in this.treeViewFiles.Nodes[0].Nodes) {
-                        string name = fileName.Substring(0, fileName.LastIndexOf('.'));
-                        name = string.Concat(name.Substring(0, name.LastIndexOf('.')), ".js");
-                        if (name == node.Text) {
-                            TreeNode itemNode = new TreeNode(fileName);
-                            itemNode.Tag = string.Concat(new FileInfo(node.Tag.ToString()).DirectoryName, "\\", fileName);
-                            node.Nodes.Add(itemNode);
-                        }
-                    }
-                }
-            }
         }
         #endregion
 

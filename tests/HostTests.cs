@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using VisualStudio;
@@ -94,6 +95,49 @@ namespace Oblanex.PluginForJS.Addin.Tests
             dte.ActiveDocument.Close(null);
 
             Assert.Empty(Find<TreeView>(dte, "treeViewMembers").Nodes);
+        }
+
+        private static string Texts(TreeNodeCollection nodes)
+        {
+            return string.Join(" ", nodes.Cast<TreeNode>().Select(n => n.Text + (n.Nodes.Count > 0 ? "[" + Texts(n.Nodes) + "]" : "")));
+        }
+
+        internal static TreeView FilesTab(Dte dte)
+        {
+            Find<TabControl>(dte, "mainTabControl").SelectedIndex = 1;
+            return Find<TreeView>(dte, "treeViewFiles");
+        }
+
+        private static void DoubleClick(TreeView tree, TreeNode node)
+        {
+            typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
+        }
+
+        [Fact]
+        public void FilesTabListsScriptsWithTheirCompressedCopiesAndSwitchesButtons()
+        {
+            Dte dte = Open(null, "a.js", "", "a.compression.js", "", "lib/b.js", "", "lib/b.compression.js", "", "page.html", "");
+            Button refresh = Find<Button>(dte, "btnRefresh"), compression = Find<Button>(dte, "btnCompression");
+
+            TreeView tree = FilesTab(dte);
+
+            Assert.Equal(dte.FullName + "[a.js[a.compression.js] b.js[b.compression.js]]", Texts(tree.Nodes));
+            Assert.Equal(new[] { false, true }, new[] { refresh.Enabled, compression.Enabled });
+            Find<TabControl>(dte, "mainTabControl").SelectedIndex = 0;
+            Assert.Equal(new[] { true, false }, new[] { refresh.Enabled, compression.Enabled });
+        }
+
+        [Fact]
+        public void DoubleClickingAFileOpensItAndTheRootDoesNothing()
+        {
+            Dte dte = Open(null, "a.js", "var a = 1;");
+            TreeView tree = FilesTab(dte);
+
+            DoubleClick(tree, tree.Nodes[0]);
+            Assert.Null(dte.ActiveDocument);
+            DoubleClick(tree, tree.Nodes[0].Nodes[0]);
+            Assert.Equal("a.js", dte.ActiveDocument.Name);
         }
 
         [Theory]

@@ -1,9 +1,11 @@
 // Part of the Visual Studio stand-in: the automation objects that the add-in calls, as plain classes
 // handed out through ComProxy, with only the members that the add-in and this program call.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -13,7 +15,8 @@ using Extensibility;
 namespace VisualStudio
 {
     /// <summary>
-    /// DTE, with its Events, Windows and Solution.
+    /// DTE, with its Events, Windows and Solution: the solution is the folder, with one project that
+    /// holds the folder's files and subfolders.
     /// </summary>
     public class Dte
     {
@@ -42,6 +45,9 @@ namespace VisualStudio
 
         public Dte Events { get { return this; } }
         public Dte Windows { get { return this; } }
+        public Dte Solution { get { return this; } }
+        public string FullName { get { return this.folder; } }
+        public Items Projects { get { return new Items(new[] { new ProjectItem(this.folder) }); } }
 
         public Dte get_WindowEvents(object windowFilter)
         {
@@ -94,6 +100,56 @@ namespace VisualStudio
                 this.DocumentClosing((EnvDTE.Document)ComProxy.Wrap(document));
             if (this.ActiveDocument == document)
                 this.ActiveDocument = null;
+        }
+    }
+
+    /// <summary>
+    /// Projects and ProjectItems.
+    /// </summary>
+    public class Items : IEnumerable
+    {
+        private readonly List<object> items;
+
+        public Items(IEnumerable<object> items)
+        {
+            this.items = items.Select(ComProxy.Wrap).ToList();
+        }
+
+        public int Count { get { return this.items.Count; } }
+
+        public IEnumerator GetEnumerator()
+        {
+            return this.items.GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// A Project or ProjectItem: a folder, whose ProjectItems are its entries, or a file.
+    /// </summary>
+    public class ProjectItem
+    {
+        private readonly string path;
+
+        public ProjectItem(string path)
+        {
+            this.path = path;
+        }
+
+        public string Name { get { return Path.GetFileName(this.path); } }
+
+        public Items ProjectItems
+        {
+            get
+            {
+                if (!Directory.Exists(this.path))
+                    return null;
+                return new Items(Directory.GetFileSystemEntries(this.path).OrderBy(entry => entry).Select(entry => new ProjectItem(entry)));
+            }
+        }
+
+        public string get_FileNames(short index)
+        {
+            return this.path;
         }
     }
 
