@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Esprima;
 using System.Windows.Forms;
 using VisualStudio;
 using Xunit;
@@ -138,6 +139,32 @@ namespace Oblanex.PluginForJS.Addin.Tests
             Assert.Null(dte.ActiveDocument);
             DoubleClick(tree, tree.Nodes[0].Nodes[0]);
             Assert.Equal("a.js", dte.ActiveDocument.Name);
+        }
+
+        private static string[] Tokens(string code)
+        {
+            return new JavaScriptParser(new ParserOptions { Tokens = true }).ParseScript(code).Tokens.Select(t => t.Type + " " + t.Value).ToArray();
+        }
+
+        [Fact]
+        public void CompressionWritesASmallerScriptWithTheSameTokensUnderItsSource()
+        {
+            string script = "/* adds */\nfunction add(a, b) {\n    // sum\n    var r = /a\\/b/g, s = 'x // y';\n    return a + +b\n}\n\nvar n = add(1, 2)\n++n\n";
+            Dte dte = Open(null, "a.js", script);
+            TreeView tree = FilesTab(dte);
+
+            tree.SelectedNode = tree.Nodes[0];
+            Find<Button>(dte, "btnCompression").PerformClick();
+            Assert.False(File.Exists(Path.Combine(dte.FullName, "csh.cmd")));
+
+            tree.SelectedNode = tree.Nodes[0].Nodes[0];
+            Find<Button>(dte, "btnCompression").PerformClick();
+
+            Assert.True(File.Exists(Path.Combine(dte.FullName, "csh.cmd")) && File.Exists(Path.Combine(dte.FullName, "ESC.wsf")));
+            string compressed = File.ReadAllText(Path.Combine(dte.FullName, "a.compression.js"));
+            Assert.True(compressed.Length < script.Length);
+            Assert.Equal(Tokens(script), Tokens(compressed));
+            Assert.Equal("a.compression.js", Assert.Single(tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>()).Text);
         }
 
         [Theory]
