@@ -34,7 +34,7 @@ namespace Oblanex.PluginForJS.Addin
                 return string.Empty;
             // Names ending in "js" are read from disk, so unsaved edits in the editor are not
             // seen.
-            if (this._doc.FullName.EndsWith("js"))
+            if (this._doc.FullName.EndsWith("js", StringComparison.OrdinalIgnoreCase))
             {
                 using (StreamReader sr = new StreamReader(this._doc.FullName))
                 {
@@ -48,8 +48,8 @@ namespace Oblanex.PluginForJS.Addin
                 // Searching starts at the document top, which moves the caret in the open editor.
                 this.Selection.StartOfDocument(false);
                 TextRanges tr = null;
-                // The loop ends when no further "<script" is found. A block with no closing tag
-                // adds nothing.
+                // The loop ends when no further "<script" is found, or at a block with no closing
+                // tag, which adds nothing. A block closed on its "<script" line adds nothing.
                 while (Selection.FindPattern(start, 0, ref tr))
                 {
                     int row = Selection.TopLine + 1;
@@ -57,6 +57,8 @@ namespace Oblanex.PluginForJS.Addin
                     int col = Selection.CurrentColumn;
                     if (Selection.FindPattern(end, 0, ref tr))
                     {
+                        if (Selection.TopLine < row)
+                            continue;
                         Selection.MoveToLineAndOffset(row, col, true);
                         //将前行用空行代替
                         for (int i = sb.ToString().Split('\n').Length; i < Selection.TopLine; i++)
@@ -65,6 +67,8 @@ namespace Oblanex.PluginForJS.Addin
                         }
                         sb.Append(Selection.Text);
                     }
+                    else
+                        break;
                 }
                 return sb.ToString();
             }

@@ -419,6 +419,8 @@ namespace Oblanex.PluginForJS.Addin
             try
             {
                 p.Start();
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
                 Boolean b = p.WaitForExit(10000);
                 if (!b)
                 {

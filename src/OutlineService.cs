@@ -12,10 +12,9 @@ namespace Oblanex.PluginForJS.Addin
         public OutlineService(DTE dte, Document doc)
         {
             this._dte = dte;
-            // With a null doc, LoadCode gets a null document and returns empty, so Outline does
-            // nothing.
+            // With a null doc, the active document is loaded and outlined.
             this._doc = doc ?? dte.ActiveDocument;
-            this.service = new CodeService(dte, doc);
+            this.service = new CodeService(dte, this._doc);
         }
 
         public TextSelection Selection

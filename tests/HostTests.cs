@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Esprima;
 using System.Windows.Forms;
 using VisualStudio;
@@ -77,6 +78,20 @@ namespace Oblanex.PluginForJS.Addin.Tests
 
             Assert.Equal(new[] { "4,22-7,2", "12,26-14,2" }, dte.ActiveDocument.Selection.Outlined);
             Assert.Equal(2, tree.Nodes[0].Nodes.Count);
+
+            dte.ActiveDocument.Selection.Outlined.Clear();
+            new OutlineService((EnvDTE.DTE)ComProxy.Wrap(dte), null).Outline();
+            Assert.Equal(new[] { "4,22-7,2", "12,26-14,2" }, dte.ActiveDocument.Selection.Outlined);
+        }
+
+        [Fact]
+        public async Task OutlineSkipsScriptTagsClosedOnTheirLineAndStopsAtAnUnclosedOne()
+        {
+            Task<Dte> opening = Task.Run(() => Open("tags.html", "tags.html", "<html>\n<script src=\"a.js\"></script>\n<script>\n"
+                + "function later(x) {\n}\n</script>\n<script>\nfunction open() {\n"));
+
+            Assert.Same(opening, await Task.WhenAny(opening, Task.Delay(10000)));
+            Assert.Equal("later(x):4[]", Lines(Find<TreeView>(await opening, "treeViewMembers").Nodes[0].Nodes));
         }
 
         [Fact]
