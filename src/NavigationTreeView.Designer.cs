@@ -198,7 +198,7 @@ namespace Oblanex.PluginForJS.Addin
         {
             if (e.Button == MouseButtons.Left && e.Node != null && e.Node.Tag != null && e.Node.Tag.ToString() != "root") {
                 try {
-                    Window fileWin = ((_DTE)this.m_dte).OpenFile("{7651A703-06E5-11D1-8EBD-00A0C90F26EA}", e.Node.Tag.ToString());
+                    Window fileWin = this.m_dte.OpenFile("{7651A703-06E5-11D1-8EBD-00A0C90F26EA}", e.Node.Tag.ToString());
                     if (!fileWin.Visible) {
                         fileWin.Visible = true;
                     }
@@ -208,15 +208,15 @@ namespace Oblanex.PluginForJS.Addin
 
         private void InitialFileChangedList()
         {
-            if (((_DTE)this.m_dte).Solution != null && ((_Solution)((_DTE)this.m_dte).Solution).Projects != null && ((_Solution)((_DTE)this.m_dte).Solution).Projects.Count > 0) {
+            if (this.m_dte.Solution != null && this.m_dte.Solution.Projects != null && this.m_dte.Solution.Projects.Count > 0) {
                 this.treeViewFiles.Nodes.Clear();
                 TreeNode rootNode = new TreeNode();
-                rootNode.Text = ((_Solution)((_DTE)this.m_dte).Solution).FullName;
+                rootNode.Text = this.m_dte.Solution.FullName;
                 rootNode.Tag = "root";
                 this.treeViewFiles.Nodes.Add(rootNode);
 
                 this.hidenFiles = new List<string>();
-                foreach (Project prj in ((_Solution)((_DTE)this.m_dte).Solution).Projects) {
+                foreach (Project prj in this.m_dte.Solution.Projects) {
                     if (prj.ProjectItems != null) {
                         this.InitialFileChangedList(prj.ProjectItems);
                     }
@@ -243,7 +243,7 @@ namespace Oblanex.PluginForJS.Addin
         {
             foreach (ProjectItem item in projectItems) {
                 if (item.ProjectItems == null) {
-                    string fullName = item.get_FileNames((short)1);
+                    string fullName = item.get_FileNames(1);
                     if (fullName.EndsWith("js")) {
                         if (fullName.EndsWith("compression.js")) {
                             hidenFiles.Add(fullName);
@@ -257,7 +257,7 @@ namespace Oblanex.PluginForJS.Addin
                     if (item.ProjectItems.Count > 0) {
                         this.InitialFileChangedList(item.ProjectItems);
                     } else {
-                        string fullName = item.get_FileNames((short)1);
+                        string fullName = item.get_FileNames(1);
                         if (fullName.EndsWith("js")) {
                             if (fullName.EndsWith("compression.js")) {
                                 hidenFiles.Add(fullName);
@@ -456,7 +456,7 @@ namespace Oblanex.PluginForJS.Addin
 
         #region Language
         private void LoadLanguage() {
-            var cultureInfo = new CultureInfo(((_DTE)this.m_dte).LocaleID);
+            var cultureInfo = new CultureInfo(this.m_dte.LocaleID);
             this.btnRefresh.Text = resourceManager.GetString(MyResourceManager.strRefresh, cultureInfo);
             this.btnCompression.Text = resourceManager.GetString(MyResourceManager.strCompression, cultureInfo);
             this.tabPageOutline.Text = resourceManager.GetString(MyResourceManager.strOutline, cultureInfo);
