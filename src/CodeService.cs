@@ -50,12 +50,12 @@ namespace Oblanex.PluginForJS.Addin
                 TextRanges tr = null;
                 // The loop ends when no further "<script" is found, or at a block with no closing
                 // tag, which adds nothing. A block closed on its "<script" line adds nothing.
-                while (Selection.FindPattern(start, 0, ref tr))
+                while (Selection.FindPattern(start, (int)vsFindOptions.vsFindOptionsNone, ref tr))
                 {
                     int row = Selection.TopLine + 1;
                     Selection.StartOfLine(vsStartOfLineOptions.vsStartOfLineOptionsFirstColumn);
                     int col = Selection.CurrentColumn;
-                    if (Selection.FindPattern(end, 0, ref tr))
+                    if (Selection.FindPattern(end, (int)vsFindOptions.vsFindOptionsNone, ref tr))
                     {
                         if (Selection.TopLine < row)
                             continue;

@@ -198,7 +198,7 @@ namespace Oblanex.PluginForJS.Addin
         {
             if (e.Button == MouseButtons.Left && e.Node != null && e.Node.Tag != null && e.Node.Tag.ToString() != "root") {
                 try {
-                    Window fileWin = this.m_dte.OpenFile("{7651A703-06E5-11D1-8EBD-00A0C90F26EA}", e.Node.Tag.ToString());
+                    Window fileWin = this.m_dte.OpenFile(Constants.vsViewKindTextView, e.Node.Tag.ToString());
                     if (!fileWin.Visible) {
                         fileWin.Visible = true;
                     }
