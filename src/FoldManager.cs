@@ -23,7 +23,7 @@ namespace Oblanex.PluginForJS.Addin
         {
             int line = 1; int column = 0;
             IList<FoldMarker> markers = new List<FoldMarker>();
-            Stack<Location> cache = new Stack<Location>();
+            Stack<Location> openBraces = new Stack<Location>();
 
             for (int i = 0; i < codeText.Length; i++) {
                 switch (codeText[i]) {
@@ -34,15 +34,15 @@ namespace Oblanex.PluginForJS.Addin
                         break;
                     case '{':
                         column++;
-                        cache.Push(new Location(line, column, LocationType.Start));
+                        openBraces.Push(new Location(line, column, LocationType.Start));
                         break;
                     case '}':
                         column++;
-                        if (cache.Count >= 1) {
-                            Location location = cache.Pop();
+                        if (openBraces.Count >= 1) {
+                            Location location = openBraces.Pop();
                             // Only Start locations are pushed, so an empty stack after the pop
                             // marks an outermost pair.
-                            if (location.LocationType == LocationType.Start && cache.Count == 0)
+                            if (location.LocationType == LocationType.Start && openBraces.Count == 0)
                             {
                                 FoldMarker marker = new FoldMarker();
                                 marker.StartLine = location.Line;

@@ -331,8 +331,8 @@ namespace Oblanex.PluginForJS.Addin
         {
             if(this.Doc ==null || this.Doc.Language != "HTML")
                 return;
-            FunctionList goes = new FunctionList(this.Code);
-            IList<AbstractNode> nodes = goes.LoadFunctionList();
+            FunctionList functionList = new FunctionList(this.Code);
+            IList<AbstractNode> nodes = functionList.LoadFunctionList();
 
             TreeNode rootNode = new TreeNode(this.Doc.Name);
             rootNode.Tag = "root";
@@ -407,15 +407,15 @@ namespace Oblanex.PluginForJS.Addin
             NavigationTreeView.CreateFileIfNeeded(csh);
             NavigationTreeView.CreateFileIfNeeded(esc);
             System.Diagnostics.Process p = new System.Diagnostics.Process();
-            System.Diagnostics.ProcessStartInfo process = new System.Diagnostics.ProcessStartInfo("cscript", string.Format("esc.wsf -l 3 -ow \"{0}\" \"{1}\"", fileName, fName));
-            process.WorkingDirectory = pFilePath;
-            p.StartInfo = process;
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("cscript", string.Format("esc.wsf -l 3 -ow \"{0}\" \"{1}\"", fileName, fName));
+            startInfo.WorkingDirectory = pFilePath;
+            p.StartInfo = startInfo;
             p.EnableRaisingEvents = false;
 
-            process.UseShellExecute = false;  
-            process.RedirectStandardError = true;
-            process.RedirectStandardOutput = true;
-            process.CreateNoWindow = true;
+            startInfo.UseShellExecute = false;  
+            startInfo.RedirectStandardError = true;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.CreateNoWindow = true;
             try
             {
                 p.Start();
@@ -445,8 +445,8 @@ namespace Oblanex.PluginForJS.Addin
             {
                 string fileName = new FileInfo(filePath).Name;
                 string nameSpace = typeof(NavigationTreeView).Namespace;
-                Stream ss = Assembly.GetExecutingAssembly().GetManifestResourceStream(string.Format("{0}.Resources.{1}", nameSpace, fileName));
-                using (StreamReader sr = new StreamReader(ss))
+                Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(string.Format("{0}.Resources.{1}", nameSpace, fileName));
+                using (StreamReader sr = new StreamReader(stream))
                 {
                     File.WriteAllText(filePath, sr.ReadToEnd());
                 }
