@@ -27,14 +27,11 @@ namespace Oblanex.PluginForJS.Addin
                 // children.
                 if (chrArray != null && chrArray.Length > 0)
                 {
-                    IList<AbstractNode> nodes = new List<AbstractNode>();
-                
                     Parser parser = new Parser(chrArray, true);
                     List<Comment> errors = new List<Comment>();
                     BindingInfo bindingInfo = new BindingInfo();
                     DList<Statement, BlockStatement> ds = parser.ParseProgram(ref errors, ref bindingInfo);
-                    nodes = Helper.CreateNodes(ds);
-                    return nodes;
+                    return Helper.CreateNodes(ds);
                 }
                 else 
                     return null;

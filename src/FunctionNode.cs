@@ -82,7 +82,7 @@ namespace Oblanex.PluginForJS.Addin
     //为每一类节点设置图标
     override public string ImageKey
     {
-      get { return "function"; ; }
+      get { return "function"; }
     }
 
     //得到Function包含的节点列表

@@ -421,8 +421,7 @@ namespace Oblanex.PluginForJS.Addin
                 p.Start();
                 p.BeginOutputReadLine();
                 p.BeginErrorReadLine();
-                Boolean b = p.WaitForExit(10000);
-                if (!b)
+                if (!p.WaitForExit(10000))
                 {
                     p.Kill();
                     return;
